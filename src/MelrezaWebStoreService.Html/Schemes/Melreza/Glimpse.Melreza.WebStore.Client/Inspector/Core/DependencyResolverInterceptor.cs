@@ -1,0 +1,77 @@
+using System;
+using System.Reflection;
+using Castle.DynamicProxy;
+using Glimpse.Melreza.WebStore.Client.Extensions;
+using Melreza;
+using Melreza.WebStore.Client;
+
+namespace Glimpse.Melreza.WebStore.Client.Inspector.Core
+{
+    /// <summary>
+    /// Intercept <see cref="IDependencyResolver"/> method calls.
+    /// </summary>
+    public class DependencyResolverInterceptor : IInterceptor
+    {
+        private static readonly MethodInfo _resolveMethodInfo = typeof(IDependencyResolver).GetMethod((IDependencyResolver o) => o.Resolve<Object>(false)).GetGenericMethodDefinition();
+        private static readonly MethodInfo _createChildResolver = typeof(IDependencyResolver).GetMethod((IDependencyResolver o) => o.CreateChildResolver<Object>(o, false));
+
+        /// <summary>
+        /// Intercepts any invocation to load the intercept methods.
+        /// </summary>
+        /// <param name="invocation">Invocation instance to collect informations about intercepted methods.</param>
+        public void Intercept(IInvocation invocation)
+        {
+            invocation.Proceed();
+            InterceptResolveMethod(invocation);
+            InterceptCreateChildResolverMethod(invocation);
+        }
+
+        private void InterceptResolveMethod(IInvocation invocation)
+        {
+            if (!invocation.Method.IsGenericMethod)
+            {
+                return;
+            }
+            if (invocation.Method.GetGenericMethodDefinition() != _resolveMethodInfo)
+            {
+                return;
+            }
+            // IDependencyLoader provides access to IServiceClientFactory interface
+            if (!typeof(IServiceClientFactory).IsAssignableFrom(invocation.Method.ReturnType))
+            {
+                return;
+            }
+            var target = invocation.ReturnValue as IProxyTargetAccessor;
+            if ((target != null) && (target.HasInterceptor<ServiceClientFactoryInterceptor>()))
+            {
+                // Interceptor already intercepted, do not recreate proxy.
+                return;
+            }
+            var generator = new ProxyGenerator();
+            var targetInterface = (IServiceClientFactory)generator.CreateInterfaceProxyWithTargetInterface(invocation.Method.ReturnType, invocation.ReturnValue, new ServiceClientFactoryInterceptor());
+            invocation.ReturnValue = targetInterface;
+        }
+
+        private void InterceptCreateChildResolverMethod(IInvocation invocation)
+        {
+            if (invocation.Method != _createChildResolver)
+            {
+                return;
+            }
+            if (!typeof(IDependencyResolver).IsAssignableFrom(invocation.Method.ReturnType))
+            {
+                return;
+            }
+            var target = invocation.ReturnValue as IProxyTargetAccessor;
+            if ((target != null) && (target.HasInterceptor<DependencyResolverInterceptor>()))
+            {
+                // Interceptor already intercepted, do not recreate proxy.
+                return;
+            }
+            var generator = new ProxyGenerator();
+            var dependencyResolverProxy = (IDependencyResolver)generator.CreateInterfaceProxyWithTargetInterface(invocation.Method.ReturnType, invocation.ReturnValue, new DependencyResolverInterceptor());
+            dependencyResolverProxy.RegisterFactory(c => dependencyResolverProxy);
+            invocation.ReturnValue = dependencyResolverProxy;
+        }
+    }
+}
