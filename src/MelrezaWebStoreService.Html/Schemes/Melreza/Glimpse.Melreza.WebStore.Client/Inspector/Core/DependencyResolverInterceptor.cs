@@ -13,7 +13,7 @@ namespace Glimpse.Melreza.WebStore.Client.Inspector.Core
     public class DependencyResolverInterceptor : IInterceptor
     {
         private static readonly MethodInfo _resolveMethodInfo = typeof(IDependencyResolver).GetMethod((IDependencyResolver o) => o.Resolve<Object>(false)).GetGenericMethodDefinition();
-        private static readonly MethodInfo _createChildResolver = typeof(IDependencyResolver).GetMethod((IDependencyResolver o) => o.CreateChildResolver<Object>(o, false));
+        private static readonly MethodInfo _createChildResolver = typeof(IDependencyResolver).GetMethod((IDependencyResolver o) => o.CreateChildResolver<Object>(o, false)).GetGenericMethodDefinition();
 
         /// <summary>
         /// Intercepts any invocation to load the intercept methods.
@@ -54,7 +54,7 @@ namespace Glimpse.Melreza.WebStore.Client.Inspector.Core
 
         private void InterceptCreateChildResolverMethod(IInvocation invocation)
         {
-            if (invocation.Method != _createChildResolver)
+            if (!invocation.Method.IsGenericMethod || (invocation.Method.GetGenericMethodDefinition() != _createChildResolver))
             {
                 return;
             }
