@@ -1,4 +1,5 @@
 // Stand-in for Glimpse.Core (the Glimpse host runtime, not served by NuGet): keeping and reading a tab's messages.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Glimpse.Core.Extensibility;
@@ -26,7 +27,7 @@ namespace Glimpse.Core.Extensions
             return Messages(context.TabStore, typeof(T)).Cast<T>();
         }
 
-        private static List<object> Messages(IDictionary<System.Type, List<object>> store, System.Type type)
+        private static List<object> Messages(IDictionary<Type, List<object>> store, Type type)
         {
             List<object> messages;
             if (!store.TryGetValue(type, out messages))

@@ -56,7 +56,7 @@ namespace Glimpse.Core.Framework
         /// </summary>
         public void Publish<T>(T message)
         {
-            foreach (var subscriber in _subscribers.ToArray())
+            foreach (var subscriber in _subscribers)
             {
                 if (subscriber.Key.IsInstanceOfType(message))
                 {

@@ -30,7 +30,7 @@ namespace Glimpse.Melreza.WebStore.Client.Tests
             DependencyResolver.Instance.RegisterFactory<ITestClientFactory>(r => new TestClientFactory());
         }
 
-        private IStoreServiceClient StoreServiceClient(IDependencyResolver resolver)
+        private static IStoreServiceClient StoreServiceClient(IDependencyResolver resolver)
         {
             return resolver.Resolve<IServiceClientFactory>(true).CreateStoreServiceClient();
         }
