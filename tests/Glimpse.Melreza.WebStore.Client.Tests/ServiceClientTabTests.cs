@@ -24,6 +24,13 @@ namespace Glimpse.Melreza.WebStore.Client.Tests
             return context;
         }
 
+        private TabContext SetUpWithNoTimelineMessage(ITabSetup tab)
+        {
+            var context = new TabContext(_messageBroker);
+            tab.Setup(context);
+            return context;
+        }
+
         private ServiceClientMessage PublishCall(int offset, int duration)
         {
             var message = new ServiceClientMessage { Offset = TimeSpan.FromMilliseconds(offset), Duration = TimeSpan.FromMilliseconds(duration), ServiceMethodName = "ExcecuteQuery" };
@@ -37,9 +44,11 @@ namespace Glimpse.Melreza.WebStore.Client.Tests
         }
 
         [Fact]
-        public void TabGivesARowPerCallAgainstTheLatestEndOfTheTimeline()
+        public void TabGivesARowPerCallAgainstTheLatestEndOfTheTimelineAndNoneWithoutIt()
         {
             var tab = new ServiceClientTab();
+            var empty = SetUpWithNoTimelineMessage(tab);
+            Assert.Empty((IEnumerable<object>)((IDictionary<string, object>)tab.GetData(empty))["Service calls"]);
             var context = SetUp(tab);
             var calls = new[] { PublishCall(0, 50), PublishCall(50, 100) };
 
@@ -65,9 +74,11 @@ namespace Glimpse.Melreza.WebStore.Client.Tests
         }
 
         [Fact]
-        public void DisplaySumsTheCallsAndGivesZeroWithoutAny()
+        public void DisplaySumsTheCallsAndGivesZeroWithoutAnyOrWithoutATimeline()
         {
             var display = new ServiceClientDisplay();
+            var empty = SetUpWithNoTimelineMessage(display);
+            Assert.Equal(0, Value<int>(((IDictionary<string, object>)display.GetData(empty))["Service calls"], "Count"));
             var context = SetUp(display);
 
             var none = ((IDictionary<string, object>)display.GetData(context))["Service calls"];

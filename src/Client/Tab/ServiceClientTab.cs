@@ -60,7 +60,7 @@ namespace Glimpse.Melreza.WebStore.Client.Tab
         public override object GetData(ITabContext context)
         {
             var maxEndPoint = context.GetMessages<ITimelineMessage>().OrderBy(x => x.Offset)
-                .Select(o => o.Offset + o.Duration).Max();
+                .Select(o => o.Offset + o.Duration).DefaultIfEmpty().Max();
             return new Dictionary<string, object>
             {
                 {"Service calls",  context.GetMessages<ServiceClientMessage>().Select(o => new

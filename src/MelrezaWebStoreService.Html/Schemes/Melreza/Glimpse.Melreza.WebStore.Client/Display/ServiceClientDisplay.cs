@@ -56,7 +56,7 @@ namespace Glimpse.Melreza.WebStore.Client.Display
         public object GetData(ITabContext context)
         {
             var orderedItems = context.GetMessages<ITimelineMessage>().OrderBy(x => x.Offset);
-            var maxEndPoint = orderedItems.Select(o => o.Offset + o.Duration).Max();
+            var maxEndPoint = orderedItems.Select(o => o.Offset + o.Duration).DefaultIfEmpty().Max();
             var serviceClientWebServiceCalls = context.GetMessages<ServiceClientMessage>().ToList();
             var totSc = TimeSpan.Zero;
             if (serviceClientWebServiceCalls.Any())
