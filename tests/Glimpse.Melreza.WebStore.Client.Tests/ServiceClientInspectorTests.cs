@@ -78,6 +78,8 @@ namespace Glimpse.Melreza.WebStore.Client.Tests
             factory.CreateSumClient().Sum(Enumerable.Range(1, 3).Select(o => o * 2));
 
             Assert.Equal(new[] { 2, 4, 6 }, Assert.IsType<List<int>>(Assert.Single(_published).ParameterValues["values"]));
+            Assert.Equal(0, factory.CreateSumClient().Sum(null));
+            Assert.Null(_published[1].ParameterValues["values"]);
         }
 
         [Fact]
@@ -122,7 +124,7 @@ namespace Glimpse.Melreza.WebStore.Client.Tests
 
             public int Sum(IEnumerable<int> values)
             {
-                return values.Sum();
+                return values == null ? 0 : values.Sum();
             }
         }
     }

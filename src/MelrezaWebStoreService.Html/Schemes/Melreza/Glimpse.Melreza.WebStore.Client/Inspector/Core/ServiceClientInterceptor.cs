@@ -58,7 +58,7 @@ namespace Glimpse.Melreza.WebStore.Client.Inspector.Core
             {
                 var parameter = invocation.Method.GetParameters()[i];
                 var enumerableType = parameter.ParameterType.GetOpenGenericTypeImplementation(typeof(IEnumerable<>));
-                if (enumerableType != null)
+                if ((enumerableType != null) && (invocation.Arguments[i] != null))
                 {
                     var parameterType = enumerableType.GetGenericArguments()[0];
                     if (parameter.ParameterType.IsAssignableFrom(typeof(List<>).MakeGenericType(parameterType)))
