@@ -62,11 +62,16 @@ namespace Glimpse.Melreza.WebStore.Client.Tests
         }
 
         [Fact]
-        public void ChildResolverOfATypedOwnerIsWrapped()
+        public void ChildResolverOfATypedOwnerIsWrappedAndProxyTypesAreReused()
         {
-            StoreServiceClient(DependencyResolver.Instance.CreateChildResolver("request", false)).MakeQuery(null, "Products", null, null);
+            var first = DependencyResolver.Instance.CreateChildResolver("request", false);
+            StoreServiceClient(first).MakeQuery(null, "Products", null, null);
 
             Assert.Single(_published);
+            var second = DependencyResolver.Instance.CreateChildResolver("request", false);
+            Assert.Same(first.GetType(), second.GetType());
+            Assert.Same(first.Resolve<IServiceClientFactory>(true).GetType(), second.Resolve<IServiceClientFactory>(true).GetType());
+            Assert.Same(StoreServiceClient(first).GetType(), StoreServiceClient(second).GetType());
         }
 
         [Fact]

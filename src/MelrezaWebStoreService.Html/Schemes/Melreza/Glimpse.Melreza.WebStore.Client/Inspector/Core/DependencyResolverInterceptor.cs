@@ -14,6 +14,7 @@ namespace Glimpse.Melreza.WebStore.Client.Inspector.Core
     {
         private static readonly MethodInfo _resolveMethodInfo = typeof(IDependencyResolver).GetMethod((IDependencyResolver o) => o.Resolve<Object>(false)).GetGenericMethodDefinition();
         private static readonly MethodInfo _createChildResolver = typeof(IDependencyResolver).GetMethod((IDependencyResolver o) => o.CreateChildResolver<Object>(o, false)).GetGenericMethodDefinition();
+        private static readonly ProxyGenerator _proxyGenerator = new ProxyGenerator();
 
         /// <summary>
         /// Intercepts any invocation to load the intercept methods.
@@ -47,7 +48,7 @@ namespace Glimpse.Melreza.WebStore.Client.Inspector.Core
                 // Interceptor already intercepted, do not recreate proxy.
                 return;
             }
-            var generator = new ProxyGenerator();
+            var generator = _proxyGenerator;
             var targetInterface = (IServiceClientFactory)generator.CreateInterfaceProxyWithTargetInterface(invocation.Method.ReturnType, invocation.ReturnValue, new ServiceClientFactoryInterceptor());
             invocation.ReturnValue = targetInterface;
         }
@@ -68,7 +69,7 @@ namespace Glimpse.Melreza.WebStore.Client.Inspector.Core
                 // Interceptor already intercepted, do not recreate proxy.
                 return;
             }
-            var generator = new ProxyGenerator();
+            var generator = _proxyGenerator;
             var dependencyResolverProxy = (IDependencyResolver)generator.CreateInterfaceProxyWithTargetInterface(invocation.Method.ReturnType, invocation.ReturnValue, new DependencyResolverInterceptor());
             dependencyResolverProxy.RegisterFactory(c => dependencyResolverProxy);
             invocation.ReturnValue = dependencyResolverProxy;

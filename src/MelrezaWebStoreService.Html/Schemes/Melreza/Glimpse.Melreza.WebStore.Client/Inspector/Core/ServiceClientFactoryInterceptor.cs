@@ -9,6 +9,8 @@ namespace Glimpse.Melreza.WebStore.Client.Inspector.Core
     /// </summary>
     public class ServiceClientFactoryInterceptor : IInterceptor
     {
+        private static readonly ProxyGenerator _proxyGenerator = new ProxyGenerator();
+
         /// <summary>
         /// Intercepts any invocation to load the intercept methods.
         /// </summary>
@@ -33,7 +35,7 @@ namespace Glimpse.Melreza.WebStore.Client.Inspector.Core
                 // Interceptor already intercepted, do not recreate proxy.
                 return;
             }
-            var generator = new ProxyGenerator();
+            var generator = _proxyGenerator;
             if (invocation.Method.ReturnType.IsClass)
             {
                 invocation.ReturnValue = generator.CreateClassProxyWithTarget(invocation.Method.ReturnType, invocation.ReturnValue, new ServiceClientInterceptor());
