@@ -17,8 +17,7 @@ namespace Glimpse.Melreza.WebStore.Client.Tests
 
         private TabContext SetUp(ITabSetup tab)
         {
-            var context = new TabContext(_messageBroker);
-            tab.Setup(context);
+            var context = SetUpWithNoTimelineMessage(tab);
             // Another timeline message of the request, which ends last, at 200 ms.
             _messageBroker.Publish(new RequestMessage { Offset = TimeSpan.FromMilliseconds(150), Duration = TimeSpan.FromMilliseconds(50) });
             return context;
