@@ -48,9 +48,7 @@ namespace Glimpse.Melreza.WebStore.Client.Inspector.Core
                 // Interceptor already intercepted, do not recreate proxy.
                 return;
             }
-            var generator = _proxyGenerator;
-            var targetInterface = (IServiceClientFactory)generator.CreateInterfaceProxyWithTargetInterface(invocation.Method.ReturnType, invocation.ReturnValue, new ServiceClientFactoryInterceptor());
-            invocation.ReturnValue = targetInterface;
+            invocation.ReturnValue = _proxyGenerator.CreateInterfaceProxyWithTargetInterface(invocation.Method.ReturnType, invocation.ReturnValue, new ServiceClientFactoryInterceptor());
         }
 
         private void InterceptCreateChildResolverMethod(IInvocation invocation)
@@ -69,8 +67,7 @@ namespace Glimpse.Melreza.WebStore.Client.Inspector.Core
                 // Interceptor already intercepted, do not recreate proxy.
                 return;
             }
-            var generator = _proxyGenerator;
-            var dependencyResolverProxy = (IDependencyResolver)generator.CreateInterfaceProxyWithTargetInterface(invocation.Method.ReturnType, invocation.ReturnValue, new DependencyResolverInterceptor());
+            var dependencyResolverProxy = (IDependencyResolver)_proxyGenerator.CreateInterfaceProxyWithTargetInterface(invocation.Method.ReturnType, invocation.ReturnValue, new DependencyResolverInterceptor());
             dependencyResolverProxy.RegisterFactory(c => dependencyResolverProxy);
             invocation.ReturnValue = dependencyResolverProxy;
         }

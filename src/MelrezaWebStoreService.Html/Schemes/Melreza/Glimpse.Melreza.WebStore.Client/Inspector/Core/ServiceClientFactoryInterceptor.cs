@@ -35,15 +35,14 @@ namespace Glimpse.Melreza.WebStore.Client.Inspector.Core
                 // Interceptor already intercepted, do not recreate proxy.
                 return;
             }
-            var generator = _proxyGenerator;
             if (invocation.Method.ReturnType.IsClass)
             {
-                invocation.ReturnValue = generator.CreateClassProxyWithTarget(invocation.Method.ReturnType, invocation.ReturnValue, new ServiceClientInterceptor());
+                invocation.ReturnValue = _proxyGenerator.CreateClassProxyWithTarget(invocation.Method.ReturnType, invocation.ReturnValue, new ServiceClientInterceptor());
                 return;
             }
             if (invocation.Method.ReturnType.IsInterface)
             {
-                invocation.ReturnValue = generator.CreateInterfaceProxyWithTargetInterface(invocation.Method.ReturnType, invocation.ReturnValue, new ServiceClientInterceptor());
+                invocation.ReturnValue = _proxyGenerator.CreateInterfaceProxyWithTargetInterface(invocation.Method.ReturnType, invocation.ReturnValue, new ServiceClientInterceptor());
             }
         }
     }
