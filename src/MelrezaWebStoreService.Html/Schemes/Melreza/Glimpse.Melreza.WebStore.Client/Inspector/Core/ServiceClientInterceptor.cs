@@ -84,9 +84,7 @@ namespace Glimpse.Melreza.WebStore.Client.Inspector.Core
             // All methods are proxified and therefore wrapped into the same message.
             invocation.Proceed();
             var result = timerStrategy.Stop(timing);
-            var message = new ServiceClientMessage()
-                .AsTimedMessage(result)
-                ;
+            var message = new ServiceClientMessage().AsTimedMessage(result);
             message.ParameterValues = inputParameters;
             message.Result = invocation.ReturnValue;
             message.ServiceClientTypeName = invocation.InvocationTarget.GetType().Name;
