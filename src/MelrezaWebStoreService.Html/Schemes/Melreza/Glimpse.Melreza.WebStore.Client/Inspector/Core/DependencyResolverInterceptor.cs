@@ -37,7 +37,7 @@ namespace Glimpse.Melreza.WebStore.Client.Inspector.Core
             {
                 return;
             }
-            // IDependencyLoader provides access to IServiceClientFactory interface
+            // IDependencyResolver provides access to IServiceClientFactory interface
             if (!typeof(IServiceClientFactory).IsAssignableFrom(invocation.Method.ReturnType))
             {
                 return;
